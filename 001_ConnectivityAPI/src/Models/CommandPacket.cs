@@ -45,6 +45,11 @@ namespace ConnectivityAPI.Models
         internal string TargetUsername { get; set; }
 
         /// <summary>
+        /// Gets or sets the id that pairs a returned result with the command that asked for it.
+        /// </summary>
+        internal Guid CommandId { get; set; } = Guid.NewGuid();
+
+        /// <summary>
         /// Gets whether payload should br compressed.
         /// </summary>
         internal bool UseCompression { get; set; }
