@@ -48,7 +48,7 @@ namespace Coordinator
                 args.Add(_databaseIP);
                 args.Add(_componentName);
                 args.Add(_posID);
-                Helpers.ProcessHelper.StartProcess(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\UpgradeCoordinator.exe", args.ToArray());
+                Helpers.ProcessHelper.StartProcess(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "UpgradeCoordinator.exe"), args.ToArray());
             }
         }
 
