@@ -43,6 +43,15 @@ namespace QueueDisplay
             var certResult = RunCertification();
             if (!certResult)
                 return;
+            //Register with the update server, so that its do_update reaches this display
+            try
+            {
+                var config = QueueDisplay.Helpers.ServerConfiguration.ReadServerConfig();
+                Coordinator.Client.Init(config.Item2, COMPONENET_NAME, config.Item1);
+            }
+            catch
+            {
+            }
             MainWindow mainWindow = new MainWindow();
             mainWindow.ShowDialog();
             // Keeps the mutex reachable until the main window closes, so it is not collected while
