@@ -78,6 +78,9 @@ namespace Tests
             {
                 Assert.Throws<P2PTimeoutException>(() => sender.SendCommandAndWaitForResult<string>("echo", "nobody", null, false));
 
+                new Thread(() => { Thread.Sleep(300); sender.Dispose(); }).Start();
+                Assert.Throws<NoResultDueCommandStopped>(() => sender.SendCommandAndWaitForResult<string>("echo", "nobody", null, false));
+
                 sender.PreSend += (o, e) => e.Cancel = e.CommandName == "stop";
                 Assert.Throws<CommandCancelledException>(() => sender.SendCommand("stop", "nobody", null, false));
             }
