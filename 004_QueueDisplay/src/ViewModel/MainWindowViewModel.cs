@@ -28,42 +28,42 @@ namespace QueueDisplay.ViewModel
             _modelResolver.StartDepandency();
         }
 
-        /// <summary>
-        /// The queue holds the newest check first, so the new checks go, in that order, above the
-        /// ones already shown.
-        /// </summary>
         private void MoveInProcessChecks()
         {
-            int index = 0;
-            while (_modelResolver.QueueSystem.InProcessChecks.Count > 0)
-            {
-                var check = _modelResolver.QueueSystem.InProcessChecks.Dequeue();
-                Remove(InProcessChecks, check.SaleDate, check.CheckNo);
-                InProcessChecks.Insert(index++, check);
-            }
+            MoveChecks(_modelResolver.QueueSystem.InProcessChecks, InProcessChecks);
         }
 
         /// <summary>
-        /// A check that becomes ready leaves the in-process list; the sound plays once for the new
-        /// ready checks.
+        /// The sound plays once for the new ready checks.
         /// </summary>
         private void MoveServingChecks()
         {
-            int index = 0;
-            while (_modelResolver.QueueSystem.ServingChecks.Count > 0)
-            {
-                var check = _modelResolver.QueueSystem.ServingChecks.Dequeue();
-                Remove(InProcessChecks, check.SaleDate, check.CheckNo);
-                ServingChecks.Insert(index++, check);
-            }
+            int moved = MoveChecks(_modelResolver.QueueSystem.ServingChecks, ServingChecks);
             for (int i = 0; i < ServingChecks.Count; i++)
             {
                 ServingChecks[i].IsFirst = i == 0;
             }
-            if (index > 0 && Settings.Default.SoundEnable)
+            if (moved > 0 && Settings.Default.SoundEnable)
             {
                 _soundManager.StartSoundPlayer(Settings.Default.SoundEffectPath, false);
             }
+        }
+
+        /// <summary>
+        /// Each check leaves the in-process list (a ready one, or an in-process one reported again)
+        /// and goes into the target list. The queue holds the newest check first, so the new checks
+        /// go, in that order, above the ones already shown. Returns how many were moved.
+        /// </summary>
+        private int MoveChecks<T>(Queue<T> queue, ObservableCollection<T> target) where T : CheckBase
+        {
+            int index = 0;
+            while (queue.Count > 0)
+            {
+                var check = queue.Dequeue();
+                Remove(InProcessChecks, check.SaleDate, check.CheckNo);
+                target.Insert(index++, check);
+            }
+            return index;
         }
 
         private void RemoveCancelledChecks(List<KeyValuePair<string, string>> checks)
