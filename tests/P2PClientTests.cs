@@ -1,9 +1,14 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using ConnectivityAPI.Exceptions;
 using ConnectivityAPI.Interfaces;
+using ConnectivityAPI.Models;
 using ConnectivityAPI.P2P;
+using ConnectivityAPI.Packets;
+using ConnectivityAPI.Serializers;
+using ConnectivityAPI.TurnProtocol;
 using Xunit;
 
 namespace Tests
@@ -31,20 +36,22 @@ namespace Tests
             }
         }
 
-        private static P2PClient Connect(string username, ICommand receiver = null, int timeoutSeconds = 10)
+        private static P2PClient Connect(string username, ICommand receiver = null, int timeoutSeconds = 10, int port = 54357)
         {
-            var client = new P2PClient(new P2PConfiguration(new IPEndPoint(IPAddress.Loopback, 54357), username, default(TimeSpan), receiver), timeoutSeconds, 1);
+            var client = new P2PClient(new P2PConfiguration(new IPEndPoint(IPAddress.Loopback, port), username, default(TimeSpan), receiver), timeoutSeconds, 1);
             client.Connect();
             return client;
         }
 
         [Fact]
-        public void CommandReachesTheTargetWithItsDataAndSender()
+        public void CommandThatPreSendDoesNotCancelReachesTheTargetWithItsDataAndSender()
         {
             var receiver = new Receiver();
             using (Connect("target1", receiver))
             using (var sender = Connect("sender1"))
             {
+                sender.PreSend += (o, e) => e.Cancel = e.CommandName == "stop";
+                Assert.Throws<CommandCancelledException>(() => sender.SendCommand("stop", "target1", null, false));
                 sender.SendCommand("hello", "target1", 42, false);
                 Assert.True(receiver.Received.Wait(5000));
                 Assert.Equal("hello", receiver.Command);
@@ -67,6 +74,15 @@ namespace Tests
         }
 
         [Fact]
+        public void UsernameFreedByDisposeCanBeRegisteredAgainAtOnce()
+        {
+            for (int i = 0; i < 1000; i++)
+            {
+                Connect("again").Dispose();
+            }
+        }
+
+        [Fact]
         public void ErrorPaths()
         {
             using (Connect("taken"))
@@ -76,17 +92,48 @@ namespace Tests
 
             using (var sender = Connect("sender3", timeoutSeconds: 1))
             {
-                Assert.Throws<P2PTimeoutException>(() => sender.SendCommandAndWaitForResult<string>("echo", "nobody", null, false));
+                Assert.Throws<NoResultDueCommandStopped>(() => sender.SendCommandAndWaitForResult<string>("echo", "nobody", null, false));
 
                 new Thread(() => { Thread.Sleep(300); sender.Dispose(); }).Start();
                 Assert.Throws<NoResultDueCommandStopped>(() => sender.SendCommandAndWaitForResult<string>("echo", "nobody", null, false));
+            }
 
-                sender.PreSend += (o, e) => e.Cancel = e.CommandName == "stop";
-                Assert.Throws<CommandCancelledException>(() => sender.SendCommand("stop", "nobody", null, false));
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                Assert.Throws<P2PTimeoutException>(() => Connect("x", timeoutSeconds: 1, port: ((IPEndPoint)silent.LocalEndpoint).Port));
+            }
+            finally
+            {
+                silent.Stop();
             }
 
             var unreachable = new P2PClient(new P2PConfiguration(new IPEndPoint(IPAddress.Loopback, 1), "x", default(TimeSpan), null), 1, 1);
             Assert.Throws<ConnectionFailed>(() => unreachable.Connect());
+        }
+
+        [Fact]
+        public void ReceiveLoopPassesOverPacketsThatCarryNoCommand()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                var socket = new MySocket(listener.AcceptSocket());
+                socket.Receive();
+                socket.Send(new ServerPacket(null, ServerPacketTransactions.RegisterUser).ToByteArray());
+                socket.Send(new ClientPacket(null, ClientPacketTransactions.KeepAlive).ToByteArray());
+                var command = new CommandPacket("do_update", "server", "pos", false, null);
+                socket.Send(new ClientPacket(BinarySerializer.SerializeToByte(command), ClientPacketTransactions.ExecuteInClient).ToByteArray());
+            });
+            server.Start();
+            var receiver = new Receiver();
+            var client = Connect("pos", receiver, 1, ((IPEndPoint)listener.LocalEndpoint).Port);
+            Assert.True(receiver.Received.Wait(5000));
+            Assert.Equal("do_update", receiver.Command);
+            client.Dispose();
+            listener.Stop();
         }
     }
 }

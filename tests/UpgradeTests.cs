@@ -23,6 +23,27 @@ namespace Tests
         }
 
         [Fact]
+        public void InitRegistersThePOSWithTheServer()
+        {
+            var output = Console.Out;
+            var server = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(server));
+            try
+            {
+                Client.Init("127.0.0.1", "QDS", "905");
+                for (int i = 0; i < 50 && !server.ToString().Contains("register 905"); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+            Assert.Contains("register 905", server.ToString());
+        }
+
+        [Fact]
         public void CanRunCoordinatorOnlyWithANewerVersion()
         {
             Assert.True(CreateUpgrade("901", "1.0.0.1").CanRunCoordinator);

@@ -22,6 +22,7 @@ namespace ConnectivityAPI.P2P
         private readonly int _connectAttempts;
         private readonly Dictionary<Guid, TaskCompletionSource<object>> _pendingResults = new Dictionary<Guid, TaskCompletionSource<object>>();
         private MySocket _socket;
+        private Thread _receiveThread;
         private Timer _keepAliveTimer;
 
         /// <summary>
@@ -33,7 +34,7 @@ namespace ConnectivityAPI.P2P
         /// P2PClient Constructor.
         /// </summary>
         /// <param name="configuration">The server address, the local username and the command receiver</param>
-        /// <param name="resultTimeoutSeconds">How long SendCommandAndWaitForResult waits for the result</param>
+        /// <param name="resultTimeoutSeconds">How long Connect waits for the registration's answer, SendCommandAndWaitForResult for the result and Dispose for the server to close the link</param>
         /// <param name="connectAttempts">How many times Connect tries to reach the server</param>
         public P2PClient(P2PConfiguration configuration, int resultTimeoutSeconds, int connectAttempts)
         {
@@ -43,7 +44,8 @@ namespace ConnectivityAPI.P2P
         }
 
         /// <summary>
-        /// Connects to the server and registers the local username.
+        /// Connects to the server and registers the local username. Throws P2PTimeoutException when
+        /// the server does not answer the registration within the time-out.
         /// </summary>
         public void Connect()
         {
@@ -68,12 +70,22 @@ namespace ConnectivityAPI.P2P
             {
                 var status = new PeerStatus(PeerStatus.Status.Register, _configuration.Username);
                 _socket.Send(new ServerPacket(BinarySerializer.SerializeToByte(status), ServerPacketTransactions.RegisterUser).ToByteArray());
-                answer = BinarySerializer.DeserializeFromByte<ServerPacket>(_socket.Receive());
+                var receive = Task.Run(() => BinarySerializer.DeserializeFromByte<ServerPacket>(_socket.Receive()));
+                if (!receive.Wait(_resultTimeout))
+                {
+                    _socket.Socket.Close();
+                    throw new P2PTimeoutException("No answer from the server to the registration of " + _configuration.Username);
+                }
+                answer = receive.Result;
+            }
+            catch (P2PTimeoutException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
                 _socket.Socket.Close();
-                throw new ConnectionFailed(ex.Message);
+                throw new ConnectionFailed((ex.InnerException ?? ex).Message);
             }
             if (answer.Transaction == ServerPacketTransactions.ClientExist)
             {
@@ -81,7 +93,8 @@ namespace ConnectivityAPI.P2P
                 throw new PeerExistException();
             }
 
-            new Thread(ReceiveLoop) { IsBackground = true }.Start();
+            _receiveThread = new Thread(ReceiveLoop) { IsBackground = true };
+            _receiveThread.Start();
             if (_configuration.KeepAliveInterval > TimeSpan.Zero)
             {
                 _keepAliveTimer = new Timer(o => SendKeepAlive(), null, _configuration.KeepAliveInterval, _configuration.KeepAliveInterval);
@@ -99,6 +112,8 @@ namespace ConnectivityAPI.P2P
 
         /// <summary>
         /// Sends a command to the target peer and returns what its CommandReceivedReturnValue returned.
+        /// Throws NoResultDueCommandStopped when no result comes back within the time-out, or when
+        /// the wait is stopped by Dispose or a lost link.
         /// </summary>
         public T SendCommandAndWaitForResult<T>(string commandName, string targetUsername, object userData, bool useCompression)
         {
@@ -112,7 +127,7 @@ namespace ConnectivityAPI.P2P
             {
                 Send(command, ServerPacketTransactions.SendToClientAndWaitForResult, targetUsername);
                 if (!pending.Task.Wait(_resultTimeout))
-                    throw new P2PTimeoutException("No result for " + commandName + " from " + targetUsername);
+                    throw new NoResultDueCommandStopped();
             }
             catch (AggregateException)
             {
@@ -128,9 +143,22 @@ namespace ConnectivityAPI.P2P
             return (T)pending.Task.Result;
         }
 
+        /// <summary>
+        /// Ends the link and waits, within the time-out, until the server has closed its side, so
+        /// that the username can be registered again at once.
+        /// </summary>
         public void Dispose()
         {
             _keepAliveTimer?.Dispose();
+            try
+            {
+                _socket?.Socket.Shutdown(SocketShutdown.Send);
+            }
+            catch
+            {
+            }
+            if (_receiveThread != null && _receiveThread != Thread.CurrentThread)
+                _receiveThread.Join(_resultTimeout);
             _socket?.Socket.Close();
             StopPendingResults();
         }
@@ -168,6 +196,10 @@ namespace ConnectivityAPI.P2P
                 while (true)
                 {
                     var packet = BinarySerializer.DeserializeFromByte<ClientPacket>(_socket.Receive());
+                    if (packet.Transaction != ClientPacketTransactions.ExecuteInClient
+                        && packet.Transaction != ClientPacketTransactions.ExecuteInClientAndReturnResult
+                        && packet.Transaction != ClientPacketTransactions.ReturnResultToClient)
+                        continue;
                     var command = BinarySerializer.DeserializeFromByte<CommandPacket>(packet.RawData);
                     if (packet.Transaction == ClientPacketTransactions.ReturnResultToClient)
                     {
