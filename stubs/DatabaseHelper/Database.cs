@@ -1,7 +1,9 @@
 // Stand-in for the suite's data-access library DatabaseHelper (not in this repository), whose
-// server is SQL Server. It hands the SQL on to PostgreSQL at the server's address, port 5432.
+// server is SQL Server. It hands the SQL on to PostgreSQL at the server's address, port 5432,
+// turning the SQL Server constructs that the suite's queries use into PostgreSQL's.
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using Npgsql;
 
 namespace DatabaseHelper
@@ -43,7 +45,7 @@ namespace DatabaseHelper
         public string SelectOneValue(string sql)
         {
             using (var connection = Open())
-            using (var command = new NpgsqlCommand(sql, connection))
+            using (var command = new NpgsqlCommand(ToPostgreSql(sql), connection))
             {
                 var value = command.ExecuteScalar();
                 return value == null || value is DBNull ? string.Empty : value.ToString();
@@ -53,7 +55,7 @@ namespace DatabaseHelper
         public void ExecuteQuery(string sql)
         {
             using (var connection = Open())
-            using (var command = new NpgsqlCommand(sql, connection))
+            using (var command = new NpgsqlCommand(ToPostgreSql(sql), connection))
             {
                 command.ExecuteNonQuery();
             }
@@ -62,7 +64,7 @@ namespace DatabaseHelper
         public void SelectQuery(string sql, ref DataTable table)
         {
             using (var connection = Open())
-            using (var adapter = new NpgsqlDataAdapter(sql, connection))
+            using (var adapter = new NpgsqlDataAdapter(ToPostgreSql(sql), connection))
             {
                 adapter.Fill(table);
             }
@@ -88,6 +90,36 @@ namespace DatabaseHelper
         public void InitPOS(string posID)
         {
             _posID = posID;
+        }
+
+        /// <summary>
+        /// Turns the SQL Server constructs that the suite's queries use into PostgreSQL's: TOP n
+        /// into LIMIT n at the end of its own SELECT, ISNULL into COALESCE, getdate() into the local
+        /// timestamp, DATEDIFF in minutes into the minute boundaries between the two, and + between
+        /// two columns into joined text.
+        /// </summary>
+        private static string ToPostgreSql(string sql)
+        {
+            sql = Regex.Replace(sql, @"\bgetdate\(\s*\)", "LOCALTIMESTAMP", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bDATEDIFF\(\s*minute\s*,\s*([\w.]+)\s*,\s*([\w.]+)\s*\)",
+                "(EXTRACT(EPOCH FROM date_trunc('minute', $2) - date_trunc('minute', $1)) / 60)", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bISNULL\(", "COALESCE(", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\b([A-Za-z_]\w*\.\w+)\s*\+\s*([A-Za-z_]\w*\.\w+)\b", "$1 || $2");
+            Match top;
+            while ((top = Regex.Match(sql, @"\bSELECT\s+TOP\s+(\d+)\s+", RegexOptions.IgnoreCase)).Success)
+            {
+                // The SELECT ends at the parenthesis that closes around it, or at the end.
+                int start = top.Index + top.Length, end = start;
+                for (int depth = 0; end < sql.Length; end++)
+                {
+                    if (sql[end] == '(')
+                        depth++;
+                    else if (sql[end] == ')' && depth-- == 0)
+                        break;
+                }
+                sql = sql.Substring(0, top.Index) + "SELECT " + sql.Substring(start, end - start) + " LIMIT " + top.Groups[1].Value + sql.Substring(end);
+            }
+            return sql;
         }
 
         internal NpgsqlConnection Open()
