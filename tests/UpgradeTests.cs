@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Coordinator;
 using Coordinator.Helpers;
+using Npgsql;
 using Xunit;
 
 namespace Tests
@@ -15,10 +16,24 @@ namespace Tests
     {
         private static readonly DatabaseHelper.Database Database = new DatabaseHelper.Database("127.0.0.1", "POPSR", "posbank", "<db-password>");
 
+        private static object Query(string sql, params object[] values)
+        {
+            using (var connection = new NpgsqlConnection(Database.ConnectionString))
+            using (var command = new NpgsqlCommand(sql, connection))
+            {
+                connection.Open();
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("p" + i, values[i]);
+                }
+                return command.ExecuteScalar();
+            }
+        }
+
         private static Upgrade CreateUpgrade(string posID, string currentVersion)
         {
-            Database.ExecuteQuery("DELETE FROM POS WHERE POS_ID = '" + posID + "'");
-            Database.ExecuteQuery("INSERT INTO POS (POS_ID, POS_TYPE, CURRENTVERSION) VALUES ('" + posID + "', 4, '" + currentVersion + "')");
+            Query("DELETE FROM POS WHERE POS_ID = @p0", posID);
+            Query("INSERT INTO POS (POS_ID, POS_TYPE, CURRENTVERSION) VALUES (@p0, 4, @p1)", posID, currentVersion);
             return new Upgrade("127.0.0.1", "QDS", posID);
         }
 
@@ -65,7 +80,7 @@ namespace Tests
             Assert.False(File.Exists(Path.Combine(baseDirectory, "other_1002.txt")));
             Assert.False(File.Exists(Path.Combine(baseDirectory, "..", "outside_1003.txt")));
             // 1003 lists a file outside the folder, so only 1002 was applied in full.
-            Assert.Equal("1.0.0.2", Database.SelectOneValue("SELECT CURRENTVERSION FROM POS WHERE POS_ID = '903'"));
+            Assert.Equal("1.0.0.2", Query("SELECT CURRENTVERSION FROM POS WHERE POS_ID = @p0", "903"));
         }
 
         [Fact]
