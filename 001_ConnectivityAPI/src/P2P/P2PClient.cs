@@ -65,27 +65,24 @@ namespace ConnectivityAPI.P2P
                 }
             }
 
-            ServerPacket answer;
+            ServerPacket answer = null;
             try
             {
                 var status = new PeerStatus(PeerStatus.Status.Register, _configuration.Username);
                 _socket.Send(new ServerPacket(BinarySerializer.SerializeToByte(status), ServerPacketTransactions.RegisterUser).ToByteArray());
                 var receive = Task.Run(() => BinarySerializer.DeserializeFromByte<ServerPacket>(_socket.Receive()));
-                if (!receive.Wait(_resultTimeout))
-                {
-                    _socket.Socket.Close();
-                    throw new P2PTimeoutException("No answer from the server to the registration of " + _configuration.Username);
-                }
-                answer = receive.Result;
-            }
-            catch (P2PTimeoutException)
-            {
-                throw;
+                if (receive.Wait(_resultTimeout))
+                    answer = receive.Result;
             }
             catch (Exception ex)
             {
                 _socket.Socket.Close();
                 throw new ConnectionFailed((ex.InnerException ?? ex).Message);
+            }
+            if (answer == null)
+            {
+                _socket.Socket.Close();
+                throw new P2PTimeoutException("No answer from the server to the registration of " + _configuration.Username);
             }
             if (answer.Transaction == ServerPacketTransactions.ClientExist)
             {
