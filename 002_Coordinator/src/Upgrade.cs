@@ -105,7 +105,8 @@ namespace Coordinator
                                     File.WriteAllBytes(filePath, fileContent);
                                     overallCount++;
                                 }
-                                var currentProgressIncrement = (int)(((double)(i + 1) / (double)fileNames.Length) * versionProgressIncrement);
+                                int previousProgressIncrement = (int)(((double)(x - 1) / (double)_versionRange.Length) * 100);
+                                var currentProgressIncrement = previousProgressIncrement + (int)(((double)(i + 1) / (double)fileNames.Length) * (versionProgressIncrement - previousProgressIncrement));
                                 SetProgress(currentProgressIncrement);
                             }
 

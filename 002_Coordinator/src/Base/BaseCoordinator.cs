@@ -11,7 +11,7 @@ namespace Coordinator.Base
         internal BaseCoordinator(string databaseIP)
         {
             Application.EnableVisualStyles();
-            this.Database = new DatabaseHelper.Database(databaseIP, "POPSR", "posbank", "<db-password>");
+            this.Database = new DatabaseHelper.Database(databaseIP, "POPSR", Properties.Settings.Default.DatabaseUser, Properties.Settings.Default.DatabasePassword);
         }
 
         public abstract bool CanRunCoordinator { get; }
@@ -52,7 +52,14 @@ namespace Coordinator.Base
 
         private void RunOnThread(Action p)
         {
-            _progressForm.Invoke(p);
+            if (_progressForm.InvokeRequired)
+            {
+                _progressForm.Invoke(p);
+            }
+            else
+            {
+                p();
+            }
         }
     }
 }

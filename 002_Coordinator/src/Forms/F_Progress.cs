@@ -19,9 +19,6 @@ namespace Coordinator.Forms
             ControlBox = false;
             _progressBar = new ProgressBar { Left = 12, Top = 18, Width = 376, Height = 24 };
             Controls.Add(_progressBar);
-
-            // BaseCoordinator calls Invoke before the form is shown, which needs the handle.
-            CreateHandle();
         }
 
         public void SetProgress(int percentage)
