@@ -16,7 +16,7 @@ namespace Tests
     {
         private static readonly DatabaseHelper.Database Database = new DatabaseHelper.Database("127.0.0.1", "POPSR", "posbank", "<db-password>");
 
-        private static object Query(string sql, params object[] values)
+        internal static object Query(string sql, params object[] values)
         {
             using (var connection = new NpgsqlConnection(Database.ConnectionString))
             using (var command = new NpgsqlCommand(sql, connection))

@@ -346,10 +346,10 @@ namespace QueueDisplay.Model
                 }
                 else if (_lastInProcessInfo != null)
                 {
-                    // Later calls need the stored sale date and a higher check number. The cast
-                    // compares numerically, so '00012' counts as above 11.
+                    // Later calls need a later sale date, or the stored one and a higher check
+                    // number. The cast compares numerically, so '00012' counts as above 11.
                     query.AppendLine(
-                        $"AND SALEDATE = '{_lastInProcessInfo.Value.Key}' AND CAST(CHECK_NO AS INT) > {_lastInProcessInfo.Value.Value}");
+                        $"AND (SALEDATE > '{_lastInProcessInfo.Value.Key}' OR SALEDATE = '{_lastInProcessInfo.Value.Key}' AND CAST(CHECK_NO AS INT) > {_lastInProcessInfo.Value.Value})");
                 }
 
                 query.AppendLine(@"ORDER BY A.SALEDATE DESC, A.CHECK_NO DESC");
