@@ -282,6 +282,10 @@ namespace QueueDisplay.View
                 }
 
 
+                // Checks of hidden service types go first, so the space adjustment trims only
+                // shown checks and the pointer goes to a check that stays.
+                RefreshCurrentChecks();
+
                 try
                 {
                     if (Properties.Settings.Default.ShowElapsedTimeOnServing)
@@ -343,10 +347,6 @@ namespace QueueDisplay.View
                     throw ex;
 
                 }
-
-                // This runs last, so checks already trimmed by the space adjustment are then
-                // filtered by service type.
-                RefreshCurrentChecks();
 
                 return true;
             }

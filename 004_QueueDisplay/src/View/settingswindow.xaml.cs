@@ -327,9 +327,10 @@ namespace QueueDisplay.View
             {
                 if(MessageBox.Show("Restart Now ?", "Need Restart", MessageBoxButton.YesNo , MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
-                    // After a restart request the handler returns without reloading settings into
-                    // the main window.
-                    WinForm.Application.Restart();
+                    // After a restart request this instance ends without reloading settings into
+                    // the main window, as the language change above does.
+                    Process.Start(Application.ResourceAssembly.Location);
+                    Environment.Exit(0);
                     return;
                 }
             }
