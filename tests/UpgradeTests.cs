@@ -14,7 +14,8 @@ namespace Tests
     [Collection("server")]
     public class UpgradeTests
     {
-        private static readonly DatabaseHelper.Database Database = new DatabaseHelper.Database("127.0.0.1", "POPSR", "posbank", "<db-password>");
+        private static readonly DatabaseHelper.Database Database = new DatabaseHelper.Database("127.0.0.1", "POPSR",
+            Coordinator.Properties.Settings.Default.DatabaseUser, Coordinator.Properties.Settings.Default.DatabasePassword);
 
         internal static object Query(string sql, params object[] values)
         {
