@@ -15,9 +15,9 @@ namespace UpgradeCoordinator
             if (args == null || args.Length == 0) return;
             string mainApplication = args[0];
             string[] applicationLauncher = args[1].Split(',');
-            string upgradeFilePath = args[2];
-            string installationFolderPath = args[3];
-            string oemFilePath = args[4];
+            string databaseIP = args[2];
+            string componentName = args[3];
+            string posID = args[4];
             // The sixth argument is optional; when it is missing, empty or only whitespace, the
             // subscription check is skipped and the update runs.
             string subscriptionId = (args.Length > 5) ? args[5].Trim() : null;
@@ -27,7 +27,7 @@ namespace UpgradeCoordinator
                 /* Kill all launcher because file will overite by upggrade coordinator */
                 ProcessHelper.Kill(applicationLauncher);
                 
-                Coordinator.Upgrade upgradeCoordinator = new Coordinator.Upgrade(upgradeFilePath, installationFolderPath, oemFilePath);
+                Coordinator.Upgrade upgradeCoordinator = new Coordinator.Upgrade(databaseIP, componentName, posID);
                 if (upgradeCoordinator.CanRunCoordinator)
                 {
                     bool executionState = false;
