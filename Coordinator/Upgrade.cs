@@ -73,10 +73,10 @@ namespace Coordinator
             {
                 ShowProgressForm();
 
-                int x = 1;
+                int versionPosition = 1;
                 foreach (int version in _versionRange)
                 {
-                    int versionProgressIncrement = (int)(((double)x / (double)_versionRange.Length) * 100);
+                    int versionProgressIncrement = (int)(((double)versionPosition / _versionRange.Length) * 100);
                     var byte_FileINI = _sharedFolder.GetFile("Update", version, FILES_INFO_INI);
                     if (byte_FileINI != null && byte_FileINI.Length > 0)
                     {
@@ -105,8 +105,8 @@ namespace Coordinator
                                     File.WriteAllBytes(filePath, fileContent);
                                     overallCount++;
                                 }
-                                int previousProgressIncrement = (int)(((double)(x - 1) / (double)_versionRange.Length) * 100);
-                                var currentProgressIncrement = previousProgressIncrement + (int)(((double)(i + 1) / (double)fileNames.Length) * (versionProgressIncrement - previousProgressIncrement));
+                                int previousProgressIncrement = (int)(((double)(versionPosition - 1) / _versionRange.Length) * 100);
+                                var currentProgressIncrement = previousProgressIncrement + (int)(((double)(i + 1) / fileNames.Length) * (versionProgressIncrement - previousProgressIncrement));
                                 SetProgress(currentProgressIncrement);
                             }
 
@@ -116,7 +116,7 @@ namespace Coordinator
                             }
                         }
 
-                        x++;
+                        versionPosition++;
                     }
                 }
 
