@@ -9,7 +9,7 @@ namespace QueueDisplay.Model
 
         private DateTime _placedTime;
         private string busiType;
-        private string tableNAme;
+        private string tableName;
         private string saleDate;
         private string checkNo;
         private TimeSpan _elapsedTime;
@@ -44,11 +44,11 @@ namespace QueueDisplay.Model
         {
             get
             {
-                return tableNAme;
+                return tableName;
             }
             set
             {
-                tableNAme = value;
+                tableName = value;
                 RaisePropertyChangedEvent("TableName");
             }
         }

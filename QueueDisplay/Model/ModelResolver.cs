@@ -34,7 +34,7 @@ namespace QueueDisplay.Model
         /// Highest ORDER_READY ID already read. -1 means none has been read yet, which switches
         /// OnOrderReady to its first-run query.
         /// </summary>
-        int _lastServeringRecordID = -1;
+        int _lastServingRecordID = -1;
 
         /// <summary>
         /// Smallest sale date of any check enqueued so far, compared as a number. It stays null
@@ -127,7 +127,7 @@ namespace QueueDisplay.Model
                 // On the first run with the startup load on, this takes every ready record younger
                 // than InsertOldOrderPeriod minutes. Otherwise it takes only the newest matching
                 // record.
-                if (_lastServeringRecordID == -1)
+                if (_lastServingRecordID == -1)
                 {
                     if (onLoad && Properties.Settings.Default.InsertOldOrderEnable)
                     {
@@ -182,7 +182,7 @@ namespace QueueDisplay.Model
                     // Later runs read only records with an ID above the last one seen, up to the
                     // bound read above.
                     query.AppendLine(
-                        $"WHERE ID > {_lastServeringRecordID} AND ID <= {maxRecordID} ");
+                        $"WHERE ID > {_lastServingRecordID} AND ID <= {maxRecordID} ");
                 }
 
                 // Each enabled service type adds an OR. With none enabled, "1 = 0" matches no row.
@@ -237,7 +237,7 @@ namespace QueueDisplay.Model
                 }
                 // Advanced only after the rows are enqueued. A failure above keeps the old ID, so
                 // the same range is tried again.
-                _lastServeringRecordID = maxRecordID;
+                _lastServingRecordID = maxRecordID;
                 // Fires whenever the queue is non-empty, including checks left from earlier calls,
                 // not only when this call added some.
                 if (QueueSystem.ServingChecks.Count > 0)
@@ -273,27 +273,27 @@ namespace QueueDisplay.Model
                 // When true, only the single newest check is selected. That happens when the
                 // newest sale date is later than the stored one. Outside startup, it also happens
                 // when there is no earlier state or no current check.
-                bool IsEighty = false;
+                bool onlyNewestCheck = false;
                 if (_lastInProcessInfo != null && LastCheckNo != 0 && LastSaleDate != 0)
                 {
                     if (LastSaleDate > _lastInProcessInfo.Value.Key)
                     {
-                        IsEighty = true;
+                        onlyNewestCheck = true;
                     }
                     else
                     {
-                        IsEighty = false;
+                        onlyNewestCheck = false;
                     }
                 }
                 else if (onLoad)
                 {
-                    IsEighty = false;
+                    onlyNewestCheck = false;
                 }
                 else
                 {
-                    IsEighty = true;
+                    onlyNewestCheck = true;
                 }
-                if (IsEighty)
+                if (onlyNewestCheck)
                 {
                     query.AppendLine("SELECT TOP 1 SALEDATE, CHECK_NO, FIRST_DATE, BUSI_TYPE, (SELECT  TOP 1 NAME FROM TAB WHERE TAB_CODE = A.TAB_CODE) AS TAB_NAME FROM");
                 }

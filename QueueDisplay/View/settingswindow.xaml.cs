@@ -163,25 +163,25 @@ namespace QueueDisplay.View
 
         private void AutoRemovalTimePicker_Loaded(object sender, RoutedEventArgs e)
         {
-            var skaleFormDateTimePicker = (WinForm.DateTimePicker)((WindowsFormsHost)sender).Child;
+            var dateTimePicker = (WinForm.DateTimePicker)((WindowsFormsHost)sender).Child;
             // MinDate and MaxDate must be set before Value, otherwise the assignment below can
             // fall outside the default range and throw.
-            skaleFormDateTimePicker.MinDate = DateTime.Now.Date;
-            skaleFormDateTimePicker.MaxDate = DateTime.Now.Date.AddHours(12);
+            dateTimePicker.MinDate = DateTime.Now.Date;
+            dateTimePicker.MaxDate = DateTime.Now.Date.AddHours(12);
             // The saved period is whole seconds counted from midnight, so the picker shows it as a
             // time of day; 90 seconds shows as 00:01:30. Values above 12 hours fall outside
             // MaxDate and make the Value assignment throw.
             ServingTimespan = DateTime.Now.Date.AddSeconds(Settings.Default.ServingRemovePeriod);
-            skaleFormDateTimePicker.Value = ServingTimespan;
+            dateTimePicker.Value = ServingTimespan;
         }
 
         private void NumericUpDown_Loaded(object sender, RoutedEventArgs e)
         {
-            var skaleFormNumericUpDown = (WinForm.NumericUpDown)((WindowsFormsHost)sender).Child;
+            var numericUpDown = (WinForm.NumericUpDown)((WindowsFormsHost)sender).Child;
             InsertPreviousOrderInterval = Settings.Default.InsertOldOrderPeriod;
             // NumericUpDown keeps its default range unless set elsewhere, so a saved period
             // outside that range makes this assignment throw.
-            skaleFormNumericUpDown.Value = InsertPreviousOrderInterval;
+            numericUpDown.Value = InsertPreviousOrderInterval;
 
         }
 
