@@ -39,8 +39,8 @@ namespace Coordinator
 
         private static void DoUpdate()
         {
-            var up = new Upgrade(_databaseIP, _componentName, _posID);
-            if (up.CanRunCoordinator)
+            var upgrade = new Upgrade(_databaseIP, _componentName, _posID);
+            if (upgrade.CanRunCoordinator)
             {
                 var args = new List<string>();
                 args.Add(Assembly.GetEntryAssembly().Location);
