@@ -76,6 +76,7 @@ namespace Coordinator
                 int versionPosition = 1;
                 foreach (int version in _versionRange)
                 {
+                    int previousProgressIncrement = (int)(((double)(versionPosition - 1) / _versionRange.Length) * 100);
                     int versionProgressIncrement = (int)(((double)versionPosition / _versionRange.Length) * 100);
                     var byte_FileINI = _sharedFolder.GetFile("Update", version, FILES_INFO_INI);
                     if (byte_FileINI != null && byte_FileINI.Length > 0)
@@ -105,7 +106,6 @@ namespace Coordinator
                                     File.WriteAllBytes(filePath, fileContent);
                                     overallCount++;
                                 }
-                                int previousProgressIncrement = (int)(((double)(versionPosition - 1) / _versionRange.Length) * 100);
                                 var currentProgressIncrement = previousProgressIncrement + (int)(((double)(i + 1) / fileNames.Length) * (versionProgressIncrement - previousProgressIncrement));
                                 SetProgress(currentProgressIncrement);
                             }
